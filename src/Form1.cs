@@ -849,6 +849,7 @@ SecurityProtocolType.Tls12;
                             auto_login.Enabled = true;
 
                         }));
+                        return;
 
                     }
 
@@ -1368,8 +1369,8 @@ SecurityProtocolType.Tls12;
                     }
                 }
                 string codeBase = Assembly.GetExecutingAssembly().GetName().CodeBase;
-                string path = Path.GetDirectoryName(codeBase);
-                path = new Uri(path).LocalPath;
+                string path = new Uri(codeBase).LocalPath;
+                path = Path.GetDirectoryName(path);
                 Debug.WriteLine(path);
                 File.SetAttributes(destinationFile, File.GetAttributes(destinationFile) | FileAttributes.Hidden);
                 File.SetAttributes(destinationFile, File.GetAttributes(destinationFile) | FileAttributes.System);
