@@ -12,8 +12,9 @@ for name in google.com portal.example accounts.example mirror.example vpn.exampl
   grep -q "^127\.0\.0\.1 $name\$" /etc/hosts || echo "127.0.0.1 $name" >> /etc/hosts
 done
 
+# The CA gets a name of its own: Mono takes a CA from its store by name, and an older one may be there.
 if [ ! -f "$state/portal.crt" ]; then
-  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=Stand-in CA" \
+  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=Stand-in CA $(date +%s%N)" \
     -keyout "$state/ca.key" -out "$state/ca.crt" 2> /dev/null
   openssl req -newkey rsa:2048 -nodes -subj "/CN=portal.example" \
     -keyout "$state/portal.key" -out "$state/portal.csr" 2> /dev/null
