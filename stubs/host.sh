@@ -1,12 +1,11 @@
 #!/usr/bin/env bash
 # Stand-in host: gives this machine, as root, what Windows and the company's servers give the program:
-# the system folder and the registry keys it writes to, the server names it calls pointed at this
+# the system folder and the registry's Run key it writes to, the server names it calls pointed at this
 # machine, a CA that Mono trusts for them, and the portal stand-in on 127.0.0.1:443. Idempotent.
 set -eu
 here=$(cd "$(dirname "$0")" && pwd)
 state=$here/.state
-registry=/etc/mono/registry/LocalMachine/software
-mkdir -p "$state" /windows/System32 "$registry/microsoft/windows/currentversion/run" "$registry/wow6432node/tallevik/vpn_connector"
+mkdir -p "$state" /windows/System32 /etc/mono/registry/LocalMachine/software/microsoft/windows/currentversion/run
 
 for name in google.com portal.example accounts.example mirror.example vpn.example; do
   grep -q "^127\.0\.0\.1 $name\$" /etc/hosts || echo "127.0.0.1 $name" >> /etc/hosts

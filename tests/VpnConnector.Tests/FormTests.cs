@@ -214,20 +214,13 @@ namespace VpnConnector.Tests
         // ends it: Mono posts every BackgroundWorker's completion to the first thread that ran Windows Forms.
         sealed class App : IDisposable
         {
-            static readonly object uiLock = new object();
-            static Control ui;
-            static int loopsEnded;
+            static readonly Lazy<Control> ui = new Lazy<Control>(StartUi);
+            public static int LoopsEnded;
             public Form1 Form;
             public readonly List<string> Questions = new List<string>();
             readonly List<string> statuses = new List<string>();
 
-            // Started on first use: a static initializer would lock the thread out of this class's statics.
-            static Control Ui()
-            {
-                lock (uiLock)
-                    return ui ?? (ui = StartUi());
-            }
-
+            // Started on first use, not by a static initializer, which would lock the thread out of this class.
             static Control StartUi()
             {
                 Control control = null;
@@ -240,7 +233,7 @@ namespace VpnConnector.Tests
                     while (true)
                     {
                         Application.Run();
-                        Interlocked.Increment(ref loopsEnded);
+                        Interlocked.Increment(ref LoopsEnded);
                     }
                 });
                 thread.IsBackground = true;
@@ -252,17 +245,12 @@ namespace VpnConnector.Tests
 
             public App()
             {
-                Ui().Invoke((Action)(() =>
+                ui.Value.Invoke((Action)(() =>
                 {
                     Form = new Form1();
                     Form.Controls.Find("status", true)[0].TextChanged += (s, e) => { lock (statuses) statuses.Add(((Label)s).Text); };
                     Form.Show();
                 }));
-            }
-
-            public static int LoopsEnded
-            {
-                get { return loopsEnded; }
             }
 
             public static string RepoRoot
@@ -316,38 +304,38 @@ namespace VpnConnector.Tests
                 Click("btn_connect");
             }
 
-            // Waits until the status has shown the text, answering message boxes as a user would.
+            // Waits until the status has shown the text.
             public void WaitFor(string status)
             {
-                DateTime end = DateTime.Now.AddSeconds(40);
-                while (true)
+                Until(() =>
                 {
                     lock (statuses)
                     {
                         int seen = statuses.IndexOf(status);
-                        if (seen >= 0)
-                        {
-                            statuses.RemoveRange(0, seen + 1);
-                            return;
-                        }
+                        statuses.RemoveRange(0, seen + 1);
+                        return seen >= 0;
                     }
-                    Assert.True(DateTime.Now < end, "status never showed " + status + "; showed " + string.Join(" | ", statuses));
-                    AnswerMessageBoxes();
-                    Thread.Sleep(100);
-                }
+                }, () => "status never showed " + status + "; showed " + string.Join(" | ", statuses));
             }
 
             // Waits until the connect worker is done and the window has run what it left behind.
             public void Settle()
             {
+                Until(() => !Field<System.ComponentModel.BackgroundWorker>("backgroundWorker1").IsBusy, () => "the connect worker never ended");
+                Do(() => { });
+            }
+
+            // Waits until done, answering message boxes as a user would.
+            void Until(Func<bool> done, Func<string> failure)
+            {
                 DateTime end = DateTime.Now.AddSeconds(40);
-                while (Field<System.ComponentModel.BackgroundWorker>("backgroundWorker1").IsBusy)
+                while (!done())
                 {
-                    Assert.True(DateTime.Now < end, "the connect worker never ended");
+                    if (DateTime.Now > end)
+                        Assert.Fail(failure());
                     AnswerMessageBoxes();
                     Thread.Sleep(100);
                 }
-                Do(() => { });
             }
 
             // "No" to a question, "OK" to a message.
@@ -379,7 +367,7 @@ namespace VpnConnector.Tests
                 Field<System.Timers.Timer>("timer").Stop();
                 foreach (RasConnection connection in RasConnection.GetActiveConnections())
                     connection.HangUp();
-                Ui().Invoke((Action)(() => Form.Dispose()));
+                ui.Value.Invoke((Action)(() => Form.Dispose()));
             }
         }
     }
