@@ -19,8 +19,8 @@ class Portal(http.server.BaseHTTPRequestHandler):
         form = dict(urllib.parse.parse_qsl(body, keep_blank_values=True))
         with open(os.path.join(HERE, "data.json")) as f:
             data = json.load(f)
-        account = data["accounts"].get(form.get("user_vpn") or form.get("user_dns"))
         if self.path == "/check_vpn_user.php":
+            account = data["accounts"].get(form.get("user_vpn"))
             if not account or account["password"] != form.get("user_pass"):
                 answer = "0"
             else:
@@ -29,6 +29,7 @@ class Portal(http.server.BaseHTTPRequestHandler):
             answer = data["servers"].get(form.get("user_dns"), "")
         elif self.path == "/save_mac.php":
             user = form.get("user_dns")
+            account = data["accounts"].get(user)
             if not account or account.get("suspended"):
                 answer = "3"
             elif user in bound or "mac" in account:
