@@ -82,7 +82,7 @@ namespace DotRas
             this.phoneBookPath = phoneBookPath;
         }
 
-        public string Name { get; private set; }
+        internal string Name { get; private set; }
 
         public RasVpnStrategy VpnStrategy { get; set; }
 
