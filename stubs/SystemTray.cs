@@ -25,6 +25,8 @@ namespace SystemTraySample
             notifyIcon.MouseClick += (sender, e) => { if (MouseClick != null) MouseClick(this, e); };
             timer.Interval = 100;
             timer.Tick += NextFrame;
+            // Under Mono an icon left to its finalizer talks to X11 after X11 has closed.
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => notifyIcon.Dispose();
         }
 
         // A NotifyIcon's tooltip takes at most 63 characters.
