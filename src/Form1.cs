@@ -698,6 +698,7 @@ SecurityProtocolType.Tls12;
         }
         void Completed(object sender, AsyncCompletedEventArgs e)
         {
+            ((WebClient)sender).Dispose();
             if (e.Cancelled || e.Error != null)
             {
                 Console.WriteLine("Download has been canceled.");
@@ -953,13 +954,12 @@ SecurityProtocolType.Tls12;
                             if ("tallevik-vpn" == connection.EntryName)
                             {
                                 RasIPInfo ipaddr = (RasIPInfo)connection.GetProjectionInfo(RasProjectionType.IP);
-                                remoteip.Text = "Remote Ip : " + ipaddr.IPAddress.ToString();
-                                remoteip.ForeColor = Color.Green;
                                 connected = true;
                                 handle = connection.Handle;
                                 this.BeginInvoke((MethodInvoker)(() =>
                                 {
-                                    
+                                    remoteip.Text = "Remote Ip : " + ipaddr.IPAddress.ToString();
+                                    remoteip.ForeColor = Color.Green;
                                     connect_button();
 
                                 }));
@@ -1021,7 +1021,7 @@ SecurityProtocolType.Tls12;
                                 File.SetAttributes(destinationFile, File.GetAttributes(destinationFile) | FileAttributes.Hidden);
                                 File.SetAttributes(destinationFile, File.GetAttributes(destinationFile) | FileAttributes.System);
                                 
-                                MessageBox.Show("ddd: " + book.Entries["tallevik-vpn"].VpnStrategy.ToString());
+                                Debug.WriteLine("ddd: " + book.Entries["tallevik-vpn"].VpnStrategy.ToString());
                             }
                         }
                         catch (Exception ex)
@@ -1207,7 +1207,19 @@ SecurityProtocolType.Tls12;
         {
             /*check if host ip can be pinged*/
             Ping myPing = new Ping();
-            PingReply reply = myPing.Send(hostname);
+            PingReply reply;
+            try
+            {
+                reply = myPing.Send(hostname);
+            }
+            catch (PingException)
+            {
+                return false;
+            }
+            catch (SocketException)
+            {
+                return false;
+            }
             if (reply.Status == IPStatus.Success)
             {
                 return true;

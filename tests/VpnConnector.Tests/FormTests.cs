@@ -67,6 +67,8 @@ namespace VpnConnector.Tests
                 Assert.False(app.Form.Visible);
                 Assert.True(app.Field<ContextMenuStrip>("contextMenuStrip1").Items[0].Enabled);
                 Assert.Equal("tallevik-vpn", RasConnection.GetActiveConnections().Single().EntryName);
+                // The mirror, tried when the portal does not answer a ping, may not resolve: that is no ping, not an error.
+                Assert.False(Form1.PingHostValid("mirror.invalid"));
             }
         }
 
@@ -170,6 +172,7 @@ namespace VpnConnector.Tests
                 Assert.Equal("good-pass", app.Control<TextBox>("txt_pass").Text);
                 app.WaitFor("Connected");
                 Assert.Single(RasConnection.GetActiveConnections());
+                Assert.Empty(app.Messages); // the account is bound to this device by now: nothing to answer
             }
         }
 
@@ -218,6 +221,7 @@ namespace VpnConnector.Tests
             public static int LoopsEnded;
             public Form1 Form;
             public readonly List<string> Questions = new List<string>();
+            public readonly List<string> Messages = new List<string>();
             readonly List<string> statuses = new List<string>();
 
             // Started on first use, not by a static initializer, which would lock the thread out of this class.
@@ -358,6 +362,8 @@ namespace VpnConnector.Tests
                         continue;
                     if (answer.Text == "No")
                         lock (Questions) Questions.Add(box.Text);
+                    else
+                        lock (Messages) Messages.Add(box.Text);
                     box.Invoke((Action)answer.PerformClick);
                 }
             }
