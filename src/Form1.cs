@@ -68,8 +68,8 @@ namespace vpn_connector_app
         public Form1()
         {
             InitializeComponent();
-            backgroundWorker1.DoWork += new DoWorkEventHandler(m_oWorker_DoWork);
-            backgroundWorker1.RunWorkerCompleted += new RunWorkerCompletedEventHandler(m_oWorker_RunWorkerCompleted);
+            backgroundWorker1.DoWork += new DoWorkEventHandler(backgroundWorker1_DoWork);
+            backgroundWorker1.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backgroundWorker1_RunWorkerCompleted);
             backgroundWorker1.WorkerReportsProgress = true;
             backgroundWorker1.WorkerSupportsCancellation = true;
 
@@ -206,7 +206,7 @@ namespace vpn_connector_app
             }
             }
         }
-        private void m_oWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void backgroundWorker1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
         }
         private static IPAddress GetIpFromHost(ref string host)
@@ -746,7 +746,7 @@ SecurityProtocolType.Tls12;
             File.Copy(sourcefile, destinationFile, true);
         }
 
-        private void m_oWorker_DoWork(object senderr, DoWorkEventArgs e)
+        private void backgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
         {
 
             if (PingHost("google.com"))
@@ -1565,7 +1565,7 @@ SecurityProtocolType.Tls12;
 
             }
         }
-        private void button1_Click(object sender, EventArgs e)
+        private void btn_connect_Click(object sender, EventArgs e)
         {
 
             Debug.WriteLine("clicking");
@@ -1733,7 +1733,7 @@ SecurityProtocolType.Tls12;
                 return null;
             }
         }
-        private void exit_Click(object sender, EventArgs e)
+        private void disc_Click(object sender, EventArgs e)
         {
 
             if (timer != null)
@@ -1953,7 +1953,7 @@ SecurityProtocolType.Tls12;
             this.btn_connect.TabIndex = 0;
             this.btn_connect.Text = "Connect";
             this.btn_connect.UseVisualStyleBackColor = true;
-            this.btn_connect.Click += new System.EventHandler(this.button1_Click);
+            this.btn_connect.Click += new System.EventHandler(this.btn_connect_Click);
             // 
             // dialer
             // 
@@ -2056,7 +2056,7 @@ SecurityProtocolType.Tls12;
             this.disc.Name = "disc";
             this.disc.Size = new System.Drawing.Size(151, 24);
             this.disc.Text = "Disconnect";
-            this.disc.Click += new System.EventHandler(this.exit_Click);
+            this.disc.Click += new System.EventHandler(this.disc_Click);
             // 
             // exitToolStripMenuItem
             // 
