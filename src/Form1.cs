@@ -80,15 +80,15 @@ namespace vpn_connector_app
             worker_disconnect = new BackgroundWorker();
             worker_disconnect.DoWork += worker_DoWork_disconnect;
             worker_disconnect.RunWorkerCompleted += worker_RunWorkerCompleted_disconnect;
-            worker_disconnect_btn = new BackgroundWorker();
-            worker_disconnect_btn.DoWork += worker_DoWork_disconnect_btn;
-            worker_disconnect_btn.RunWorkerCompleted += worker_RunWorkerCompleted_disconnect_btn;
+            worker_exit = new BackgroundWorker();
+            worker_exit.DoWork += worker_DoWork_exit;
+            worker_exit.RunWorkerCompleted += worker_RunWorkerCompleted_exit;
             progressBar1.Maximum = 100;
             progressBar1.Step = 1;
             progressBar1.Value = 0;
         }
 
-        private void worker_RunWorkerCompleted_disconnect_btn(object sender, RunWorkerCompletedEventArgs e)
+        private void worker_RunWorkerCompleted_exit(object sender, RunWorkerCompletedEventArgs e)
         {
             try
             {
@@ -108,7 +108,7 @@ namespace vpn_connector_app
             }
         }
 
-        private void worker_DoWork_disconnect_btn(object sender, DoWorkEventArgs e)
+        private void worker_DoWork_exit(object sender, DoWorkEventArgs e)
         {
             try
             {
@@ -1647,7 +1647,7 @@ SecurityProtocolType.Tls12;
         }
         private Button btn_connect;
         private BackgroundWorker worker_disconnect;
-        private BackgroundWorker worker_disconnect_btn;
+        private BackgroundWorker worker_exit;
         private TextBox txt_user;
         private Label label1;
         private Label label2;
@@ -1770,9 +1770,9 @@ SecurityProtocolType.Tls12;
         {
             if (handle != null)
             {
-                if (!worker_disconnect_btn.IsBusy)
+                if (!worker_exit.IsBusy)
                 {
-                    worker_disconnect_btn.RunWorkerAsync();
+                    worker_exit.RunWorkerAsync();
                 }
             }
             else
