@@ -1696,7 +1696,7 @@ SecurityProtocolType.Tls12;
             }
         }
 
-        public string Get_request(string url, string th1, string th2, string th3, string p1, string p2, string p3)
+        public string Get_request(string url, string name1, string name2, string name3, string value1, string value2, string value3)
         {
             try
             {
@@ -1715,9 +1715,9 @@ SecurityProtocolType.Tls12;
 SecurityProtocolType.Tls12;
 
                     var values = new NameValueCollection();
-                    values[th1] = p1;
-                    values[th2] = p2;
-                    values[th3] = p3;
+                    values[name1] = value1;
+                    values[name2] = value2;
+                    values[name3] = value3;
 
 
                     var response = client.UploadValues(url, values);
