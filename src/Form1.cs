@@ -158,7 +158,7 @@ namespace vpn_connector_app
                         progressBar1.Style = ProgressBarStyle.Blocks;
                         progressBar1.Value = 0;
                         connected = false;
-                        stray.SetIconRange(new object[] { Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath)) + "/OFF.ico" });
+                        stray.SetIconRange(new object[] { Path.GetDirectoryName(Application.ExecutablePath) + "/OFF.ico" });
                         stray.TrayText = "DisConnected";
                         stray.StartAnimation(1);
                     }));
@@ -184,7 +184,7 @@ namespace vpn_connector_app
                         progressBar1.Style = ProgressBarStyle.Blocks;
                         progressBar1.Value = 0;
                         connected = false;
-                        stray.SetIconRange(new object[] { Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath)) + "/OFF.ico" });
+                        stray.SetIconRange(new object[] { Path.GetDirectoryName(Application.ExecutablePath) + "/OFF.ico" });
                         stray.StartAnimation(10);
                         stray.TrayText = "DisConnected";
                         if (!connected)
@@ -320,7 +320,7 @@ namespace vpn_connector_app
                                     progressBar1.Value = 0;
                                     btn_disconnect.Enabled = false;
                                     btn_connect.Enabled = true;
-                                    stray.SetIconRange(new object[] { Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath)) + "/OFF.ico" });
+                                    stray.SetIconRange(new object[] { Path.GetDirectoryName(Application.ExecutablePath) + "/OFF.ico" });
                                     stray.SetContextMenuOrStrip(contextMenuStrip1);
                                     stray.StartAnimation(1);
                                     if (auto_login.Checked)
@@ -343,7 +343,7 @@ namespace vpn_connector_app
                             {
                                 this.BeginInvoke((MethodInvoker)(() =>
                                 {
-                                    stray.SetIconRange(new object[] { Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath)) + "/OFF.ico" });
+                                    stray.SetIconRange(new object[] { Path.GetDirectoryName(Application.ExecutablePath) + "/OFF.ico" });
                                     stray.SetContextMenuOrStrip(contextMenuStrip1);
                                     stray.StartAnimation(1);
                                     connected = false;
@@ -398,7 +398,7 @@ namespace vpn_connector_app
                         {
                             this.BeginInvoke((MethodInvoker)(() =>
                             {
-                                stray.SetIconRange(new object[] { Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath) + "/NETOFF.ico") });
+                                stray.SetIconRange(new object[] { Path.GetDirectoryName(Application.ExecutablePath) + "/NETOFF.ico" });
                                 stray.StartAnimation(1);
                                 status.Text = ("Reconnecting.....");
                                 stray.TrayText = "Reconnecting.....";
@@ -413,7 +413,7 @@ namespace vpn_connector_app
             {
                 this.BeginInvoke((MethodInvoker)(() =>
                 {
-                    stray.SetIconRange(new object[] { Convert.ToString(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "/OFF.ico") });
+                    stray.SetIconRange(new object[] { Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "/OFF.ico" });
                     stray.StartAnimation(1);
                     connected = false;
                 }));
@@ -451,7 +451,7 @@ namespace vpn_connector_app
                                 progressBar1.Value = 0;
                                 btn_disconnect.Enabled = false;
                                 btn_connect.Enabled = true;
-                                stray.SetIconRange(new object[] { Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath)) + "/OFF.ico" });
+                                stray.SetIconRange(new object[] { Path.GetDirectoryName(Application.ExecutablePath) + "/OFF.ico" });
                                 
                                 if (auto_login.Checked)
                                 {
@@ -474,7 +474,7 @@ namespace vpn_connector_app
                         {
                             this.BeginInvoke((MethodInvoker)(() =>
                             {
-                                stray.SetIconRange(new object[] { Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath)) + "/OFF.ico" });
+                                stray.SetIconRange(new object[] { Path.GetDirectoryName(Application.ExecutablePath) + "/OFF.ico" });
                                 stray.SetContextMenuOrStrip(contextMenuStrip1);
                                 connected = false;
                                 if (!connected)
@@ -523,7 +523,7 @@ namespace vpn_connector_app
             btn_connect.Enabled = true;
             btn_disconnect.Enabled = false;
             stray.TrayText = "DisConnected";
-            stray.SetIconRange(new object[] { Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath)) + "/OFF.ico" });
+            stray.SetIconRange(new object[] { Path.GetDirectoryName(Application.ExecutablePath) + "/OFF.ico" });
             stray.SetContextMenuOrStrip(contextMenuStrip1);
         }
         private void connect_button()
@@ -536,21 +536,21 @@ namespace vpn_connector_app
             status.BackColor = Color.Transparent;
 
             stray.SetIconRange(new object[] {
-                 Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath) + "/p1.ico"),
-                 Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath) + "/p2.ico"),
-                 Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath) + "/p3.ico"),
-                 Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath) + "/p4.ico"),
-                 Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath) + "/p5.ico"),
-                 Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath) + "/p6.ico"),
-                 Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath) + "/p7.ico"),
-                  Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath) + "/p8.ico"),
-                  Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath) + "/p9.ico"),
-                  Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath) + "/p10.ico"),
-                  Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath) + "/p11.ico"),
-                  Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath) + "/p12.ico"),
-                  Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath) + "/p13.ico"),
-                  Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath) + "/p14.ico"),
-                  Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath) + "/p15.ico")  });
+                 Path.GetDirectoryName(Application.ExecutablePath) + "/p1.ico",
+                 Path.GetDirectoryName(Application.ExecutablePath) + "/p2.ico",
+                 Path.GetDirectoryName(Application.ExecutablePath) + "/p3.ico",
+                 Path.GetDirectoryName(Application.ExecutablePath) + "/p4.ico",
+                 Path.GetDirectoryName(Application.ExecutablePath) + "/p5.ico",
+                 Path.GetDirectoryName(Application.ExecutablePath) + "/p6.ico",
+                 Path.GetDirectoryName(Application.ExecutablePath) + "/p7.ico",
+                  Path.GetDirectoryName(Application.ExecutablePath) + "/p8.ico",
+                  Path.GetDirectoryName(Application.ExecutablePath) + "/p9.ico",
+                  Path.GetDirectoryName(Application.ExecutablePath) + "/p10.ico",
+                  Path.GetDirectoryName(Application.ExecutablePath) + "/p11.ico",
+                  Path.GetDirectoryName(Application.ExecutablePath) + "/p12.ico",
+                  Path.GetDirectoryName(Application.ExecutablePath) + "/p13.ico",
+                  Path.GetDirectoryName(Application.ExecutablePath) + "/p14.ico",
+                  Path.GetDirectoryName(Application.ExecutablePath) + "/p15.ico"  });
             stray.SetContextMenuOrStrip(contextMenuStrip1);
 
             stray.StartAnimation();
@@ -1457,7 +1457,7 @@ SecurityProtocolType.Tls12;
                 {
                     btn_connect.Enabled = true;
                     btn_disconnect.Enabled = true;
-                    stray.SetIconRange(new object[] { Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath)) + "/OFF.ico" });
+                    stray.SetIconRange(new object[] { Path.GetDirectoryName(Application.ExecutablePath) + "/OFF.ico" });
                     status.Text = ("DisConnected");
                     status.ForeColor = Color.Red;
                     status.BackColor = Color.Transparent;
@@ -1466,7 +1466,7 @@ SecurityProtocolType.Tls12;
                     stray.SetContextMenuOrStrip(contextMenuStrip1);
                 }
             }
-            stray.SetIconRange(new object[] { Convert.ToString(Path.GetDirectoryName(Application.ExecutablePath)) + "/OFF.ico" });
+            stray.SetIconRange(new object[] { Path.GetDirectoryName(Application.ExecutablePath) + "/OFF.ico" });
             stray.TrayText = "DisConnected";
             stray.SetContextMenuOrStrip(contextMenuStrip1);
             if (!connected)
