@@ -230,7 +230,7 @@ namespace vpn_connector_app
         {
             ConnectionStatusEnum flags = 0;
             InternetGetConnectedState(ref flags, 0);
-            if ((((int)flags & (int)ConnectionStatusEnum.INTERNET_CONNECTION_OFFLINE) != 0))
+            if ((flags & ConnectionStatusEnum.INTERNET_CONNECTION_OFFLINE) != 0)
             {
                 return false;
             }
@@ -691,7 +691,7 @@ SecurityProtocolType.Tls12;
         void DownloadProgress(object sender, DownloadProgressChangedEventArgs e)
         {
             Console.WriteLine("{0}    downloaded {1} of {2} bytes. {3} % complete...",
-                            (string)e.UserState,
+                            e.UserState,
                             e.BytesReceived,
                             e.TotalBytesToReceive,
                             e.ProgressPercentage);
@@ -919,7 +919,6 @@ SecurityProtocolType.Tls12;
 
                         dialer.PhoneNumber = server_dns;
 
-                        string destinationFile = this.destinationFile;
 
                         dialer.PhoneBookPath = destinationFile;
 
@@ -998,7 +997,6 @@ SecurityProtocolType.Tls12;
 
                         dialer.PhoneNumber = server_dns;
 
-                        string destinationFile = this.destinationFile;
 
                         dialer.PhoneBookPath = destinationFile;
                         Debug.WriteLine("username :" + username);
